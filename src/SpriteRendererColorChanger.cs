@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// This component has no members, so attaching it changes nothing.
+/// </summary>
+public class SpriteRendererColorChanger : MonoBehaviour {
+}
