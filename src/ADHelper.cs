@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// Shows interstitials and rewarded videos through Google Mobile Ads. It always exists, and works
 /// while the ADMonoBehaviour that woke it lives. A completed video hands its reward on: "" to the
-/// coin controller, "crystal" to the crystal controller. A failed video rewards nothing.
+/// coin controller, "crystal" to the crystal controller. A failed video rewards nothing. Each result
+/// is then reported through AdMob's rewarded video events.
 /// </summary>
 public class ADHelper
 {
@@ -40,7 +41,11 @@ public class ADHelper
 		if (!IsInitialized)
 			return;
 		RewardedAd rewardedAd = new RewardedAd (rewardedVideoID);
-		rewardedAd.OnUserEarnedReward += (sender, reward) => GiveReward (rewardName);
+		rewardedAd.OnUserEarnedReward += (sender, reward) => {
+			GiveReward (rewardName);
+			owner.StartCoroutine (AdMob._RewardedVideoShown (true));
+		};
+		rewardedAd.OnAdFailedToShow += (sender, args) => owner.StartCoroutine (AdMob._RewardedVideoShown (false));
 		rewardedAd.LoadAd (new AdRequest.Builder ().Build ());
 		rewardedAd.Show ();
 	}

@@ -225,7 +225,7 @@ public class AdMob : MonoBehaviour
     /// The callbacks are deferred to the end of the frame, so subscribers run on Unity's main loop
     /// after the ad SDK callback has returned.
     /// </summary>
-    IEnumerator _RewardedVideoShown(bool isShown = true)
+    public static IEnumerator _RewardedVideoShown(bool isShown = true)
     {
         yield return new WaitForEndOfFrame();
 

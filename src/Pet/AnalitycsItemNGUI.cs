@@ -31,12 +31,13 @@ namespace Pet
 
 		void OnClick ()
 		{
-			Execute();
+			if(trigger == Trigger.OnClick)
+				Execute();
 		}
 
 		void OnPress(bool isPressed)
 		{
-			if(isPressed)
+			if(isPressed && trigger == Trigger.OnPress)
 			{
 				Execute();
 			}

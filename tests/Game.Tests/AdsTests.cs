@@ -189,6 +189,7 @@ public class AdsTests
         });
         Host.Step();
 
+        item.gameObject.SendMessage("OnPress", true);
         item.gameObject.SendMessage("OnClick");
         var (name, parameters) = Assert.Single(FirebaseAnalytics.Events);
         Assert.Equal("GameModeClick", name);
@@ -200,13 +201,14 @@ public class AdsTests
     public void AnalitycsItemNGUI_LogsOnPressDownOnlyAndNothingWithoutAnalytics()
     {
         Host.Reset();
-        AnalitycsItemNGUI item = SceneKit.Make<AnalitycsItemNGUI>("Btn", a => a.eventName = "Pressed");
+        AnalitycsItemNGUI item = SceneKit.Make<AnalitycsItemNGUI>("Btn", a => { a.eventName = "Pressed"; a.trigger = Trigger.OnPress; });
         Host.Step();
-        item.gameObject.SendMessage("OnClick");
+        item.gameObject.SendMessage("OnPress", true);
         Assert.Empty(FirebaseAnalytics.Events);
 
         SceneKit.Make<Pet.Analytics>("Analytics");
         item.gameObject.SendMessage("OnPress", false);
+        item.gameObject.SendMessage("OnClick");
         Assert.Empty(FirebaseAnalytics.Events);
         item.gameObject.SendMessage("OnPress", true);
         Assert.Equal("Pressed", Assert.Single(FirebaseAnalytics.Events).name);

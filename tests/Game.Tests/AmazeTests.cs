@@ -163,6 +163,7 @@ public class AmazeTests
             v.rewardDialogUIFree = new GameObject("RewardDialogFree");
             v.bonusDialogUI_Coin = new GameObject("BonusCoin");
             v.bonusDialogUI_Crystal = new GameObject("BonusCrystal");
+            SceneKit.LockDialogs(v);
         });
         go.AddComponent<Pet.CustomCurrencyData>();
         go.AddComponent<Pet.Analytics>();

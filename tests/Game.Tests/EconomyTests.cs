@@ -320,7 +320,8 @@ public class EconomyTests
         Host.Run(0.1f);
         Assert.False(item.available);
         Assert.Equal(0, PlayerPrefs.GetInt("Slimes_3"));
-        Assert.True(rvc.simpleLockDialogUI.activeSelf);
+        Assert.False(rvc.simpleLockDialogUI.activeSelf);
+        Assert.Contains(rvc.denySound, rvc.aSource.played);
     }
 
     // Job 6
@@ -381,6 +382,18 @@ public class EconomyTests
         Assert.False(rvc.rewardDialogUI.activeSelf);
         Assert.False(video.available);
         Assert.True(PlayerPrefs.HasKey("timebaseditem_2"));
+        Assert.Contains(rvc.addRewardSound, rvc.aSource.played);
+
+        TimeBasedItem other = Reward<TimeBasedItem>("OtherCoins", TypeOfReward.Video, 3);
+        Host.Step();
+        other.gameObject.SendMessage("OnClick");
+        GoogleMobileAds.Api.RewardedAd.hostMakesFail = true;
+        rvc.RewardDialogYesInspector();
+        Host.Step();
+        Assert.False(rvc.rewardDialogUI.activeSelf);
+        Assert.Contains(rvc.denySound, rvc.aSource.played);
+        Assert.Equal(2000, PlayerPrefs.GetInt("shopcurrency"));
+        Assert.True(other.available);
     }
 
     [Fact]
@@ -442,6 +455,7 @@ public class EconomyTests
         CustomCurrencyTBI tbi = Reward<CustomCurrencyTBI>("CrystalVideo", TypeOfReward.Video, 7);
         Host.Step();
 
+        ccc.OpenNoCrystalsDialog();
         tbi.gameObject.SendMessage("OnClick");
         Assert.True(ccc.rewardDialogUI.activeSelf);
         Assert.Equal("100", ccc.rewardRewardLabel.text);
@@ -451,6 +465,7 @@ public class EconomyTests
 
         Assert.Equal(100, PlayerPrefs.GetInt("CustomCurrencyValue"));
         Assert.False(ccc.rewardDialogUI.activeSelf);
+        Assert.False(ccc.noCrystalsDialogUI.activeSelf);
         Assert.False(tbi.available);
         Assert.True(tbi.timerLabel.gameObject.activeSelf);
         Assert.Equal(0, PlayerPrefs.GetInt("shopcurrency"));

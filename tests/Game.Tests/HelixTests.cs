@@ -20,6 +20,7 @@ static class Hub
         r.rewardAmountLabel = Label("reward"); r.rewardAmountLabelFree = Label("free");
         r.rewardDialogUI = new GameObject("dialog"); r.rewardDialogUIFree = new GameObject("free dialog");
         r.bonusDialogUI_Coin = new GameObject("bonus coin"); r.bonusDialogUI_Crystal = new GameObject("bonus crystal");
+        SceneKit.LockDialogs(r);
     });
 
     public static void Crystals() => SceneKit.Make<Pet.CustomCurrencyData>("crystals");

@@ -101,6 +101,7 @@ internal sealed class HubScene
         Pet.CustomCurrencyController ccc = Add<Pet.CustomCurrencyController>("CrystalController", r);
         ccc.defaultCurrencyIconSprite = new Sprite { name = "coin" };
         ccc.customCurrencyIconSprite = new Sprite { name = "crystal" };
+        ccc.noCrystalsDialogUI = Go("NoCrystalsDialog", ui.transform);
         Add<RewardManager>("RewardManager", r);
         h.counter = Add<TimeCounter>("TimeCounter", r);
         Add<OsuController>("Osu", r).gameWidgetUI = Go("OsuWidget", r);

@@ -41,7 +41,14 @@ public static class SceneKit
         r.rewardAmountLabelFree = Make<UILabel>("rewardFree");
         r.rewardDialogUI = new GameObject("dialog"); r.rewardDialogUIFree = new GameObject("dialogFree");
         r.bonusDialogUI_Coin = new GameObject("bonusCoin"); r.bonusDialogUI_Crystal = new GameObject("bonusCrystal");
+        LockDialogs(r);
     });
+
+    /// <summary>The lock dialogs that every video's result closes.</summary>
+    public static void LockDialogs(RewardedVideoController r)
+    {
+        r.simpleLockDialogUI = new GameObject("simpleLock"); r.shopLockDialogUI = new GameObject("shopLock"); r.noMoneyDialogUI = new GameObject("noMoney");
+    }
 
     /// <summary>An achievements list holding one achievement of each type.</summary>
     public static void Achievements(params AchieveManager.TypeAchive[] types)

@@ -138,6 +138,7 @@ public class SlimeRoadTests
             c.rewardDialogUIFree = Child("RewardDialogFree", hub.transform, false);
             c.bonusDialogUI_Coin = Child("BonusCoin", hub.transform, false);
             c.bonusDialogUI_Crystal = Child("BonusCrystal", hub.transform, false);
+            SceneKit.LockDialogs(c);
         });
         Add<Pet.CustomCurrencyData>("Crystals", hub.transform);
         Add<Pet.Analytics>("Analytics", hub.transform);
