@@ -145,9 +145,11 @@ namespace Pet
 		private void Init()
 		{
 			currentRewardDay = LoadRewardData();
-			CheckLastTime();
 			GenerateDailyRewards();
 			CreateDailyRewardItemsUI();
+			CheckLastTime();
+			UpdateDailyRewards();
+			UpdateDailyRewardItemsUI();
 			if (!needDragScrollView && dragScrollView != null)
 			{
 				dragScrollView.SetActive(false);
@@ -452,6 +454,11 @@ namespace Pet
 
 			if (useUIGenerator)
 			{
+				foreach (DailyRewardItemMono oldItem in rewardItemsMono)
+				{
+					Destroy(oldItem.gameObject);
+				}
+
 				rewardItemsMono.Clear();
 				for (int i = 0; i < (int)rewardsPeriod; i++)
 				{

@@ -149,6 +149,12 @@ public class DailyRewardsTests : IDisposable
         Assert.Equal(DailyRewardType.Crystals, rewards.dailyRewards[6].rewardType);
         Assert.Equal("领取", claim.claimLabel.text);
         Assert.True(claim.buttonCollider.enabled);
+
+        rewards.CloseRewardsWindow();
+        rewards.OpenRewardsWindow();
+        Wallet.StepUntil(() => rewards.dailyRewardContainer.activeSelf);
+        Host.Step();
+        Assert.Equal(7, rewards.rewardItemsContainer.GetComponentsInChildren<DailyRewardItemMono>().Length);
     }
 
     [Fact]
@@ -182,8 +188,16 @@ public class DailyRewardsTests : IDisposable
     public void Claim_AfterAGapOfMoreThanADayStartsTheSeriesAgain()
     {
         Host.Reset();
+        PlayerPrefs.SetInt("DailyRewardDay", 2);
+        for (int i = 0; i <= 2; i++) PlayerPrefs.SetInt("DailyRewardDay_" + i, 1);
+        PlayerPrefs.SetString("DailyRewardLastClaimDate", DateTime.Today.AddDays(-2).ToBinary().ToString());
         Open();
+        Assert.False(rewards.offlineDialog.activeSelf);
+        Assert.Equal(0, rewards.currentRewardDay);
+        Assert.True(rewards.rewardItemsMono[0].activeBg.activeSelf);
+        Assert.False(rewards.rewardItemsMono[2].claimedBg.activeSelf);
         Claim();
+        Assert.Equal(100, coins.currency);
 
         ResumeAfter(2);
         Wallet.StepUntil(() => !PlayerPrefs.HasKey("DailyRewardDay_0"));
