@@ -263,6 +263,7 @@ public class BroSelect : MonoBehaviour {
 
 
     public void OpenMaker() {
+        isCanChangeTextureInSettings = false;
         CloseSelects();
         tabsParent.SetActive(false);
         selectBackGround.SetActive(false);
@@ -319,6 +320,9 @@ public class BroSelect : MonoBehaviour {
     {
         BroGame.Instance.mode = _mode;
         PlayerPrefs.SetInt("mode", _mode);
+        if (_mode != 5) {
+            isCanChangeTextureInSettings = false;
+        }
 
         itemIndex = _itemIndex;
         BroGame.Instance.btnChangeColor.SetActive(false);

@@ -27,6 +27,10 @@ public class Grid : MonoBehaviour
 
     public void Generate(MeshSettings settings)
     {
+        // Another slime loads: what floated in the old one goes.
+        if (SwimmingObjectsController.Instance != null)
+            SwimmingObjectsController.Instance.Clear();
+
         smr.sharedMesh = settings.mesh;
 
         // The preset keeps the cloth's world position and rotation (SlimeSettings.SaveClothSettings).

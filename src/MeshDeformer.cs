@@ -15,6 +15,7 @@ public class MeshDeformer : MonoBehaviour
     public float __uniformScale = 1f;
     [Header("Finger Settings")]
     public float sqrMagn_FingerRadius = 2f;
+    float scene_FingerRadius;
     public float sqrMagn_stopFollowToFingerLength = 4f;
 
     Mesh deformingMesh;
@@ -57,6 +58,7 @@ public class MeshDeformer : MonoBehaviour
         smr = GetComponent<SkinnedMeshRenderer>();
         cloth = GetComponent<Cloth>();
         grid = GetComponent<Grid>();
+        scene_FingerRadius = sqrMagn_FingerRadius;
     }
 
 
@@ -640,6 +642,7 @@ public class MeshDeformer : MonoBehaviour
         isActiveMove = _settings.isActiveTouchMove;
         damping = _settings.damping;
         isWater = _settings.isWater;
+        sqrMagn_FingerRadius = scene_FingerRadius;
         // Zero water factors keep the current values, so a setting cannot switch smoothing off
         // through them.
         if (_settings.waterFactor != 0)

@@ -212,9 +212,9 @@ public class SlimeMaker : MonoBehaviour
                 break;
             case StageMaking.S2_ChangeColor:
                 stage = StageMaking.S3_AddObjects;
-                ChangeTab_Items(0);
                 S3_container.SetActive(true);
                 globalContainer.SetActive(true);
+                ChangeTab_Items(0);
 
                 // Switches the slime material to opaque before items are added.
                 StandardShaderUtils.ChangeRenderMode(BroGame.Instance.activeGameItem

@@ -67,6 +67,17 @@ public class SwimmingObjectsController : MonoBehaviour
         selectedIs2d = is2d;
     }
 
+    /// <summary>
+    /// Everything floating now goes at once: the items, coins and crystals.
+    /// </summary>
+    public void Clear()
+    {
+        NGUITools.DestroyChildren(parent2dItems);
+        NGUITools.DestroyChildren(parent3dItems);
+        foreach (Coin coin in GetComponentsInChildren<Coin>())
+            DestroyImmediate(coin.gameObject);
+    }
+
     public void CreateObjects(int count)
     {
         if (selectedIs2d && selectedItem == -1)

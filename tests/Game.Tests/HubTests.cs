@@ -452,6 +452,9 @@ public class HubTests
         Assert.Equal(5, h.swim.parent3dItems.childCount);
         Assert.False(h.swim.selectedIs2d);
         Assert.Equal(5, h.swim.GetCountItems());
+
+        h.select.LoadGame(1, 0, 0, -1);
+        Assert.Equal(0, h.swim.parent2dItems.childCount + h.swim.parent3dItems.childCount);
     }
 
     [Fact]
@@ -540,6 +543,18 @@ public class HubTests
         Host.Step();
         Assert.Single(h.swim.GetComponentsInChildren<Coin>());
         Host.Run(h.game.timeDestroyCoin + 0.1f);
+        Assert.Empty(h.swim.GetComponentsInChildren<Coin>());
+
+        // A coin on the last vertex when a slime of three vertices loads goes with the old slime
+        h.game.timer_SpawnCoin = 0;
+        Host.Step();
+        Assert.Single(h.swim.GetComponentsInChildren<Coin>()).GetComponent<SwimmingObject>().numberOfVertex = 8;
+        Host.Step();
+        var small = new Mesh { vertices = new[] { Vector3.zero, Vector3.right, Vector3.up }, triangles = new[] { 0, 1, 2 } };
+        h.settings.meshSettings = h.settings.meshSettings.Append(new MeshSettings { mesh = small, tr_rotation = Quaternion.identity, tr_scale = Vector3.one, cloth_maxDistance = new float[3], cloth_collisionSphereDistance = new float[3] }).ToArray();
+        h.settings.slimeSettings[1].meshNumber = 1;
+        h.select.LoadGame(1, 0, 1, -1);
+        Host.Run(0.1f);
         Assert.Empty(h.swim.GetComponentsInChildren<Coin>());
     }
 
@@ -722,6 +737,7 @@ public class HubTests
 
         h.select.LoadGame(1, 0, 0, -1);
         Assert.False(piano.enabled);
+        Assert.Equal(2f, h.slime.sqrMagn_FingerRadius);
     }
 
     [Fact]

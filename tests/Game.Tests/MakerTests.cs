@@ -117,10 +117,10 @@ public class MakerTests
         Transform optims = m.settingsForMakeMode[0].makerContainer.transform;
         k.textures = MakeCatalogue("Textures", optims, Mode4_TypeBtn.Texture);
         k.colors = MakeCatalogue("Colours", optims, Mode4_TypeBtn.Color);
-        k.items = MakeCatalogue("Items", optims, Mode4_TypeBtn.Item_2d);
         m.tabs_textures = new[] { Tab(MakeTab.TypeMakeTab.textures, 0, m.S1_container.transform, k.textures), Tab(MakeTab.TypeMakeTab.textures, 1, m.S1_container.transform, null), Tab(MakeTab.TypeMakeTab.textures, 2, m.S1_container.transform, null) };
         m.tabs_colors = new[] { Tab(MakeTab.TypeMakeTab.colors, 0, m.S2_container.transform, k.colors) };
-        m.tabs_items = new[] { Tab(MakeTab.TypeMakeTab.items, 0, m.S3_container.transform, k.items) };
+        m.tabs_items = new[] { Tab(MakeTab.TypeMakeTab.items, 0, m.S3_container.transform, null) };
+        k.items = m.tabs_items[0].optim_Make = MakeCatalogue("Items", m.tabs_items[0].container.transform, Mode4_TypeBtn.Item_2d);
         for (int i = 0; i < 2; i++)
         {
             GameObject cup = HubScene.Prefab("Cup");
@@ -246,6 +246,8 @@ public class MakerTests
     {
         Host.Reset();
         Maker k = Build();
+        k.photo.CapturePicture(); // a photo slime was played before
+        Host.Step();
         BtnMakeNewSlime btn = SceneKit.Make<BtnMakeNewSlime>("BtnMakeNew", b => b.parentSprite = b.gameObject.AddComponent<UI2DSprite>());
         btn.gameObject.SendMessage("OnClick");
         Host.Step();
