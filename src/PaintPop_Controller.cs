@@ -252,6 +252,7 @@ public class PaintPop_Controller : MonoBehaviour
 	{
 		if (!isWin)
 		{
+			countCleanShots = 0;
 			state = PaintPop_Controller_State.S3_Lose;
 			gameOverWindowLose.SetActive(true);
 			if (IsNeedShowSecondChanceWindow())

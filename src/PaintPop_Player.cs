@@ -165,7 +165,8 @@ public class PaintPop_Player : MonoBehaviour {
 		curSlimeMaterialIndex = num;
 		slimeSMR.material = slimeMaterials[curSlimeMaterialIndex];
 
-		if (isReInitColorController) {
+		// Before the game's Init (the shop may restore the skin first) the colours wait for that Init.
+		if (isReInitColorController && pp_controller != null) {
 			PaintPop_ColorsController.Instance.Init (pp_controller.currentLevel - 1, true);
 		}
 	}

@@ -84,7 +84,7 @@ namespace Amaze {
 
             ball.Init();
 
-            btnSkipLevel.SetActive(false);
+            btnSkipLevel.SetActive(true);
 
             if (AchieveManager.Instance != null) {
                 AchieveManager.Instance.SetLevel(AchieveManager.TypeAchive.Amaze_LevelReached, currentLevel);

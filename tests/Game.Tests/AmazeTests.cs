@@ -343,13 +343,14 @@ public class AmazeTests
     {
         Amaze a = Start(1);
         Hub();
-        a.skip.gameObject.SetActive(true);
         Host.Step();
+        Assert.True(a.skip.gameObject.activeInHierarchy);
 
         a.skip.gameObject.SendMessage("OnClick");
         Host.Step();
         Host.Step();
 
+        Assert.False(a.skip.gameObject.activeSelf);
         Assert.True(a.mc.gameOverWindowWin.activeSelf);
         Assert.Equal(2, PlayerPrefs.GetInt("Amaze_CurrentLevel"));
         Assert.False(a.skip.available);

@@ -323,7 +323,7 @@ public class PaintPopTests
         Host.Reset();
         SceneKit.Make<ADMonoBehaviour>("Ads");
         SceneKit.Coins();
-        Scene s = Level(1, TopAndBottom);
+        Scene s = Level(1, TopAndBottom, shotsForRainbow: 2);
         Shoot(s);
         Host.Run(2.8f);
         Shoot(s);
@@ -340,6 +340,7 @@ public class PaintPopTests
         Host.Run(2f);   // the wall turns away again
         Shoot(s);
         Assert.Equal(2, s.disk.curIndex);
+        Assert.Equal(PaintPop_Controller_Mode.Circle, s.controller.mode);   // the loss ended the run of clean shots
 
         Host.Run(3.4f);   // the video item waits now: a second loss offers nothing
         Shoot(s);
@@ -395,7 +396,7 @@ public class PaintPopTests
 
     static PaintPop_Shop Shop(Scene s)
     {
-        GameObject container = SceneKit.Inactive("Shop");
+        GameObject container = new GameObject("Shop");
         GameObject balls = SceneKit.Inactive("Balls", container.transform);
         var items = new PaintPop_SelectItem[3];
         for (int i = 0; i < items.Length; i++)
@@ -419,8 +420,8 @@ public class PaintPopTests
     {
         Host.Reset();
         PlayerPrefs.SetInt("PaintPop_Shop_Ball_CurrentItemNum", 1);
+        PaintPop_Shop shop = Shop(null); // its Start comes before the controller's
         Scene s = Build(TopAndBottom);
-        PaintPop_Shop shop = Shop(s);
         Host.Step();
         Assert.Same(s.player.slimeMaterials[1], s.player.slimeSMR.sharedMaterial);
         Assert.False(shop.shopContainer.activeSelf);
