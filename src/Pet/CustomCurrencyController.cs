@@ -136,6 +136,9 @@ namespace Pet
                 rewardRewardLabel.text = ccd.videoRewardAmount.ToString();
             }
 
+            // Clears the previous item first so its handler is not left subscribed beside the new
+            // one.
+            ClearTimeBasedItem();
             SetTimeBasedItem(customTBI);
             rewardDialogUI.SetActive(true);
         }

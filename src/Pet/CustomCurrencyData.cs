@@ -131,6 +131,7 @@ namespace Pet
                     AddCustomCurrency(startValue);
 
                     PlayerPrefs.SetInt(startValueEarnPrefKey, 1);
+                    PlayerPrefs.Save();
                 }
             }
         }

@@ -25,7 +25,7 @@ namespace Pet
             // GetComponent throws.
             if (currencyIcon == null) currencyIcon = transform.Find("cc_LockUI/cc_CurrencyContainer/cc_CurrencyIcon").GetComponent<UI2DSprite>();
 
-            if (currencyIcon)
+            if (currencyIcon && ccc != null)
             {
                 if (currencyType == CurrencyType.Default)
                 {

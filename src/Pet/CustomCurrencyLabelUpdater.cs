@@ -28,12 +28,12 @@ namespace Pet
             if (currencyLabel == null)
                 currencyLabel = GetComponentInChildren<UILabel>();
 
-            // Throws if no TweenScale child exists.
+            // Without a TweenScale child the label just shows no effect.
             if (scaleTween == null)
             {
                 scaleTween = GetComponentInChildren<TweenScale>();
                 // Disabled here only when found automatically, so it does not play on load.
-                scaleTween.enabled = false;
+                if (scaleTween) scaleTween.enabled = false;
             }
 
             if (ccd && currencyLabel)

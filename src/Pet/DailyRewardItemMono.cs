@@ -23,14 +23,14 @@ namespace Pet
 				rewardValueLabel.text = rewardValue;
 			}
 
-			if (icon.Count > 0 & isActive)
+			if (icon != null && icon.Count > 0 & isActive)
 			{
 				if (icon[0] != null)
 				{
 					rewardIcon.sprite2D = icon[0];
 				}
 			}
-			else if (icon.Count > 1 && icon[1] != null)
+			else if (icon != null && icon.Count > 1 && icon[1] != null)
 			{
 				rewardIcon.sprite2D = icon[1];
 			}

@@ -39,6 +39,7 @@ namespace Pet
 				DateClass tempClass = JsonUtility.FromJson<DateClass>(jsonRequest.downloadHandler.text);
 				result = DateTime.Parse(tempClass.sysTime2);
 			}
+			jsonRequest.Dispose();
 
 			if (callback != null)
 			{
@@ -55,6 +56,8 @@ namespace Pet
 			{
 				var webRequest = new UnityWebRequest("http://www.google.com");
 				webRequest.downloadHandler = new DownloadHandlerBuffer();
+				webRequest.Send();
+				while (!webRequest.isDone) { }
 
 				if (!webRequest.isError)
 				{
@@ -88,6 +91,7 @@ namespace Pet
 				const string url = "http://www.google.com";
 				var form = new WWWForm();
 				var www = new WWW(url, form);
+				while (!www.isDone) { }
 
 				if (www.error != null)
 				{
@@ -115,9 +119,9 @@ namespace Pet
 			}
 		} //getinterneTimefast
 
-		public static int DateTimeToSeconds(DateTime dateTime)
+		public static long DateTimeToSeconds(DateTime dateTime)
 		{
-			var seconds = (int)dateTime.Subtract(DateTime.MinValue).TotalSeconds;
+			var seconds = (long)dateTime.Subtract(DateTime.MinValue).TotalSeconds;
 			return seconds;
 		}
 

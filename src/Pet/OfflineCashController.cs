@@ -63,6 +63,8 @@ namespace Pet
                 currentMoney += (int)add;
                 currentMoney = Mathf.Clamp(currentMoney, 0, maxMoney);
                 PlayerPrefs.SetInt(offlineCashPrefKey, currentMoney);
+                // The paid time is marked as counted, so a second run pays only the time since.
+                PlayerPrefs.SetString(offlineTimerPrefKey, currentDate.ToBinary().ToString());
             }
             if(currentMoney == 0)
             {

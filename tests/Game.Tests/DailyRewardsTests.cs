@@ -243,6 +243,13 @@ public class DailyRewardsTests : IDisposable
         Assert.False(rewards.rewardItemsMono[0].claimedBg.activeSelf);
     }
 
+    [Fact]
+    public void InternetTime_CountsSecondsFromYearOne()
+    {
+        Host.Reset();
+        Assert.Equal(63871286400L, InternetTime.DateTimeToSeconds(new DateTime(2025, 1, 1)));
+    }
+
     // The piggy bank as the hub holds it: 1000 coins an hour, a cap of one hour per level.
     OfflineCashController Piggy(int coinsHeld, int level, double hoursAway)
     {
@@ -273,6 +280,8 @@ public class DailyRewardsTests : IDisposable
         Assert.Equal(0.5f, piggy.moneySlider.fillAmount, 3);
         Assert.True(piggy.takeButton.isEnabled);
         Assert.Same(piggy.pigActiveSprite, piggy.pig2DSprite.sprite2D);
+        piggy.SendMessage("OnApplicationPause", false);
+        Assert.Equal("1500 / 3000", piggy.moneyLabel.text);
 
         piggy.CollectMoney();
         Assert.Equal(1500, coins.currency);

@@ -285,6 +285,8 @@ public class EconomyTests
         RewardedVideoController rvc = Rvc();
         LockItem item = Lockable<LockItem>("Slimes", TypeOfLock.Simple, 0, li => li.itemIndex = 3);
         item.gameObject.SetActive(true);
+        CustomCurrencyController.Instance = null; // no crystal shop in this scene
+        Lockable<CustomCurrencyLI>("Hats", TypeOfLock.Simple, 0, li => li.currencyIcon = SceneKit.Make<UI2DSprite>("Icon", null, li.transform)).gameObject.SetActive(true);
         Host.Step();
         Assert.False(item.priceLabel.transform.parent.gameObject.activeSelf);
 
@@ -453,9 +455,11 @@ public class EconomyTests
         ccd.videoRewardAmount = 100;
         CustomCurrencyController ccc = CrystalDialogs();
         CustomCurrencyTBI tbi = Reward<CustomCurrencyTBI>("CrystalVideo", TypeOfReward.Video, 7);
+        CustomCurrencyTBI other = Reward<CustomCurrencyTBI>("OtherVideo", TypeOfReward.Video, 8);
         Host.Step();
 
         ccc.OpenNoCrystalsDialog();
+        other.gameObject.SendMessage("OnClick");
         tbi.gameObject.SendMessage("OnClick");
         Assert.True(ccc.rewardDialogUI.activeSelf);
         Assert.Equal("100", ccc.rewardRewardLabel.text);
@@ -467,6 +471,7 @@ public class EconomyTests
         Assert.False(ccc.rewardDialogUI.activeSelf);
         Assert.False(ccc.noCrystalsDialogUI.activeSelf);
         Assert.False(tbi.available);
+        Assert.True(other.available);
         Assert.True(tbi.timerLabel.gameObject.activeSelf);
         Assert.Equal(0, PlayerPrefs.GetInt("shopcurrency"));
 
