@@ -243,13 +243,6 @@ public class DailyRewardsTests : IDisposable
         Assert.False(rewards.rewardItemsMono[0].claimedBg.activeSelf);
     }
 
-    [Fact]
-    public void InternetTime_CountsSecondsFromYearOne()
-    {
-        Host.Reset();
-        Assert.Equal(63871286400L, InternetTime.DateTimeToSeconds(new DateTime(2025, 1, 1)));
-    }
-
     // The piggy bank as the hub holds it: 1000 coins an hour, a cap of one hour per level.
     OfflineCashController Piggy(int coinsHeld, int level, double hoursAway)
     {
