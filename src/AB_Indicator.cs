@@ -9,7 +9,7 @@ public class AB_Indicator : MonoBehaviour {
 
 	/// <summary>
 	/// Repeats the subscription in case OnEnable ran before IndicatorController's Awake set
-	/// Instance.
+	/// Instance; OnEnable drops an earlier one first, so the handler is held once.
 	/// </summary>
 	private void Start()
 	{
@@ -20,6 +20,7 @@ public class AB_Indicator : MonoBehaviour {
 	{
 		if(IndicatorController.Instance != null)
 		{
+			IndicatorController.Instance.OnUpdateIndicator -= UpdateIndicator;
 			IndicatorController.Instance.OnUpdateIndicator += UpdateIndicator;
 			// Only flags a refresh. The controller recounts in its LateUpdate.
 			IndicatorController.Instance.UpdateIndicators(false);

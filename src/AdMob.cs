@@ -409,17 +409,19 @@ public class AdMob : MonoBehaviour
 		// object is read again on each call, so the orientation reflects whatever that cached
 		// object holds.
 		if (mWindowManager == null || mConfig == null) {
-			AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+			using (AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 			using (AndroidJavaObject activity = unity.GetStatic<AndroidJavaObject>("currentActivity")) {
 				mWindowManager = activity.Call<AndroidJavaObject> ("getSystemService", "window");
-				AndroidJavaObject resources = activity.Call<AndroidJavaObject> ("getResources");
-				mConfig = resources.Call<AndroidJavaObject> ("getConfiguration");
+				using (AndroidJavaObject resources = activity.Call<AndroidJavaObject> ("getResources"))
+					mConfig = resources.Call<AndroidJavaObject> ("getConfiguration");
 			}
 		}
 		
 		// Rotation values 0 to 3 follow Android Surface.ROTATION_0/90/180/270. Note that
 		// ROTATION_180 is 2 and ROTATION_90 is 1.
-		int rotation =mWindowManager.Call<AndroidJavaObject> ("getDefaultDisplay").Call<int>("getRotation");
+		int rotation;
+		using (AndroidJavaObject display = mWindowManager.Call<AndroidJavaObject> ("getDefaultDisplay"))
+			rotation = display.Call<int>("getRotation");
 		// Configuration.orientation on Android is 1 for portrait and 2 for landscape, matching
 		// ORIENTATION_PORTRAIT and ORIENTATION_LANDSCAPE.
 		int orientation = mConfig.Get<int>("orientation");

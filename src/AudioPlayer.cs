@@ -126,7 +126,7 @@ public class AudioPlayer : MonoBehaviour {
 							loopSoundSource.Play();
 						}
 					}
-					else
+					else if(!loopObjectsList.ContainsKey(postfix))
 						CreateLoopObject(clip,postfix);
 				}
 				else
@@ -155,7 +155,8 @@ public class AudioPlayer : MonoBehaviour {
 		loopObj.GetComponent<AudioSource>().clip = sounds[clip.name];
 		loopObj.GetComponent<AudioSource>().loop = true;
 		loopObj.GetComponent<AudioSource>().Play();
-		// SortedList.Add throws on a postfix already in use, so stop that postfix first.
+		// SortedList.Add throws on a postfix already in use, so PlayLoopSound ignores a postfix
+		// that still plays, as it does background music; StopLoopSound(postfix) frees it.
 		loopObjectsList.Add(postfix,loopObj);
 	}
 

@@ -88,11 +88,13 @@ public class LanguageTexts : MonoBehaviour {
             // Windows line endings are normalised first so the last field of a line carries no
             // stray carriage return.
             string[] data = www.text.Replace("\r\n", "\n").Split('\n');
-            for (int i = 0; i < texts.Length; i++)
+            for (int i = 0; i < texts.Length && i < data.Length; i++)
             {
                 // Line i of the file feeds texts[i], and the fourth comma-separated field becomes
-                // its English text.
-                texts[i].english = data[i].Split(',')[3];
+                // its English text; a line without one keeps the Inspector value.
+                string[] fields = data[i].Split(',');
+                if (fields.Length > 3)
+                    texts[i].english = fields[3];
 
 
             }

@@ -72,6 +72,7 @@ public class LoadingScreen : MonoBehaviour {
         loadingScreen.SetActive(true);
         isShown = true;
         loadingLabel.text = labelPerfix;
+        oldValue = 0f;
     }
 
     public void Hide()
@@ -104,8 +105,8 @@ public class LoadingScreen : MonoBehaviour {
 
     public void UpdateProgress(float value)
     {
-        // Progress only moves forward; equal or lower values are ignored, so oldValue must be
-        // reset by hand before reuse.
+        // Progress only moves forward within a load; equal or lower values are ignored until Show
+        // starts the next load from zero.
         if (value <= oldValue)
             return;
         

@@ -162,7 +162,7 @@ public class RateDialog : MonoBehaviour {
 
     public void TryShowDialog()
     {
-        if (!dialogOpened && ingameTimer >= currentShowTime)
+        if (!disableAll && !dialogOpened && ingameTimer >= currentShowTime)
         {
             ShowDialog();
         }    
@@ -270,7 +270,7 @@ public class RateDialog : MonoBehaviour {
             }
         }
        
-        if (ingameTimer >= currentShowTime)
+        if (!disableAll && ingameTimer >= currentShowTime)
         {
             return true;
         }

@@ -98,9 +98,7 @@ public class RewardedVideoController : MonoBehaviour {
 		AdMob.OnRewardedVideoNotShown -= CloseSimpleLockDialog;
 		AdMob.OnRewardedVideoNotShown -= CloseShopLockDialog;
 	}
-	void Awake () {
-		Instance = this;
-
+	void OnEnable () {
 		AdMob.OnRewardedVideoShown_DontClear += CloseRewardDialog;
 		AdMob.OnRewardedVideoShown_DontClear += CloseSimpleLockDialog;
 		AdMob.OnRewardedVideoShown_DontClear += CloseShopLockDialog;
@@ -109,6 +107,9 @@ public class RewardedVideoController : MonoBehaviour {
 		AdMob.OnRewardedVideoNotShown += CloseRewardDialog;
 		AdMob.OnRewardedVideoNotShown += CloseSimpleLockDialog;
 		AdMob.OnRewardedVideoNotShown += CloseShopLockDialog;
+	}
+	void Awake () {
+		Instance = this;
 
 		startVideoRewardAmount = videoRewardAmount;
 		UpdateRewardLabel ();
@@ -444,6 +445,7 @@ public class RewardedVideoController : MonoBehaviour {
 		if (currentRewardType == TypeOfReward.Video) {
 			PushAnalitycsEvent (currentTimeBasedItem.analitycsEvent);
 			if (useSoundOnVideoShown) {
+				AdMob.OnRewardedVideoShown_DontClear -= PlayAddRewardSound;
 				AdMob.OnRewardedVideoShown_DontClear += PlayAddRewardSound;
 			}
 			ShowVideoBanner ();
@@ -460,6 +462,7 @@ public class RewardedVideoController : MonoBehaviour {
 		} else if (currentRewardType == TypeOfReward.Bonus_Coin) {
 			PushAnalitycsEvent (currentTimeBasedItem.analitycsEvent);
 			if (useSoundOnVideoShown) {
+				AdMob.OnRewardedVideoShown_DontClear -= PlaySuccess;
 				AdMob.OnRewardedVideoShown_DontClear += PlaySuccess;
 			}
 			ShowVideoBanner ();
@@ -467,6 +470,7 @@ public class RewardedVideoController : MonoBehaviour {
 		} else if (currentRewardType == TypeOfReward.Bonus_Crystal) {
 			PushAnalitycsEvent (currentTimeBasedItem.analitycsEvent);
 			if (useSoundOnVideoShown) {
+				AdMob.OnRewardedVideoShown_DontClear -= PlaySuccess;
 				AdMob.OnRewardedVideoShown_DontClear += PlaySuccess;
 			}
 			ShowVideoBanner ();

@@ -135,6 +135,7 @@ public class CustomVideoAdsController : MonoBehaviour
 
 	void InitVideoPlayer()
 	{
+		videoPlayer.enabled = true;
 		videoPlayer.source = videoSource;
 
 		if(videoSource == VideoSource.VideoClip)
@@ -168,7 +169,9 @@ public class CustomVideoAdsController : MonoBehaviour
 		if(bannerSprites.Length > 0)
 		{
 			bannerTexture.mainTexture = bannerSprites[0];
-			SpriteAnimation sp = bannerTexture.gameObject.AddComponent<CVAC.SpriteAnimation>();
+			SpriteAnimation sp = bannerTexture.GetComponent<CVAC.SpriteAnimation>();
+			if(sp == null)
+				sp = bannerTexture.gameObject.AddComponent<CVAC.SpriteAnimation>();
 			sp.SetRendererType(CVAC_RendererType.NGUITexture);
 
 			if(!isStatic)
@@ -354,6 +357,7 @@ public class CustomVideoAdsController : MonoBehaviour
 		contentType = CVAC_ContentType.StaticBanner;
 		InitContent();
 		qq = false;
+		isShown = false;
 	}
 	public void SetAnimatedBanner()
 	{

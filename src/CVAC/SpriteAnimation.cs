@@ -69,15 +69,16 @@ public class SpriteAnimation : MonoBehaviour
 			{
 				mUpdate = time;
 				int index = (frameRate > 0) ? (currentFrame	+ 1) : (currentFrame - 1);
+				int length = (rendererType == CVAC_RendererType.SpriteRenderer || rendererType == CVAC_RendererType.NGUI2DSprite) ? framesSprite.Length : framesTexture2D.Length;
 
 				// Without loop, the animation stops at either end by disabling this component.
-				if (!loop && (index < 0 || index >= framesTexture2D.Length))
+				if (!loop && (index < 0 || index >= length))
 				{
 					this.enabled = false;
 					return;
 				}
-				// Wrapping uses the length of framesTexture2D for every renderer type.
-				currentFrame = NGUIMath.RepeatIndex(index, framesTexture2D.Length);
+				// Wrapping uses the length of the frames array that the renderer type draws from.
+				currentFrame = NGUIMath.RepeatIndex(index, length);
 				UpdateSprite ();
 			}
 		}

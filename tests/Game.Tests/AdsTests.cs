@@ -132,6 +132,11 @@ public class AdsTests
         Host.Step();
         nextLaunch.ShowAd();
         Assert.False(nextLaunch.adContainer.activeSelf);
+        nextLaunch.bannerTexture = SceneKit.Make<UITexture>("Banner");
+        nextLaunch.bannerSprites = new[] { new Texture2D(2, 2) };
+        nextLaunch.SetStaticBanner();
+        nextLaunch.ShowAd();
+        Assert.True(nextLaunch.adContainer.activeSelf);
     }
 
     [Fact]
@@ -160,8 +165,12 @@ public class AdsTests
             c.bannerSprites = frames;
             c.animationFPS = 10;
         });
+        SpriteRenderer sr = SceneKit.Make<SpriteRenderer>("Anim");
+        var sprites = new[] { new Sprite(), new Sprite() };
+        SceneKit.Add<SpriteAnimation>(sr.gameObject, a => { a.applyTypeOnStart = true; a.framesSprite = sprites; a.framesTexture2D = new Texture2D[0]; });
         Host.Step();
         Assert.Same(frames[0], banner.mainTexture);
+        Assert.Same(sprites[1], sr.sprite);
         Assert.False(cvac.videoPlayer.enabled);
 
         cvac.ShowAd();
@@ -171,6 +180,9 @@ public class AdsTests
         Assert.Same(frames[2], banner.mainTexture);
         Host.Step(0.11f);
         Assert.Same(frames[0], banner.mainTexture);
+        cvac.CloseAd();
+        cvac.SetUrlVideo();
+        Assert.True(cvac.videoPlayer.enabled);
     }
 
     // Job 9

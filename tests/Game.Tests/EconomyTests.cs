@@ -394,6 +394,12 @@ public class EconomyTests
         Assert.Contains(rvc.denySound, rvc.aSource.played);
         Assert.Equal(2000, PlayerPrefs.GetInt("shopcurrency"));
         Assert.True(other.available);
+
+        GoogleMobileAds.Api.RewardedAd.hostMakesFail = false;
+        other.gameObject.SendMessage("OnClick");
+        rvc.RewardDialogYesInspector();
+        Host.Step();
+        Assert.Equal(2, rvc.aSource.played.Count(c => c == rvc.addRewardSound));
     }
 
     [Fact]

@@ -60,6 +60,12 @@ public class LoadingTests
 
         Host.Run(3f, 0.5f);
         Assert.Equal("加载中", screen.loadingLabel.text);
+
+        SceneManager.LoadScene("Loading");
+        SceneKit.Make<LoadSceneGame>("Loader", l => l.levelName = "Hub");
+        Host.Step(0.4f);
+        Host.Step(0.4f);
+        Assert.Equal("30%", screen.progressPercentLabelUI.text);
     }
 
     [Fact]

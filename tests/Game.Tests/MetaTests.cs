@@ -406,6 +406,12 @@ public class MetaTests
         Host.Step();
         Assert.True(window.activeSelf);
         Assert.Equal(1, PlayerPrefs.GetInt("RateDialogReminderShowCount"));
+
+        Host.Reset();
+        Rating(TimeCountType.Ingame, false, out window).disableAll = true;
+        Host.Step();
+        RateDialog.Instance.TryShowDialog();
+        Assert.False(window.activeSelf);
     }
 
     [Fact]
