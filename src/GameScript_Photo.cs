@@ -146,22 +146,33 @@ public class GameScript_Photo : MonoBehaviour {
         textureAtlas.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         textureAtlas.Apply();
         byte[] bytes2 = textureAtlas.EncodeToPNG();
+        Destroy(textureAtlas);
 
 
-        string dateTime = System.DateTime.Now.ToString("yyyy-MM-dd-HHmmss");
+        string dateTime = System.DateTime.Now.ToString("yyyy-MM-dd-HHmmssfff");
         string prefix = productName;
         var filename = prefix + "_" + dateTime + ".png";
-        // Filename carries productName and a timestamp to the second, so two captures in one
-        // second share a name.
+        // Filename carries productName and a timestamp to the millisecond, so two captures in one
+        // second keep their own names.
         var ImagePath = Path.Combine(Application.persistentDataPath, filename);
 
 
         // The PNG is written under persistentDataPath first and then moved to the picture folder.
-        System.IO.File.WriteAllBytes(ImagePath, bytes2);
         string destinationFile = pathStart + "/" + filename;
-        if (System.IO.File.Exists(ImagePath))
+        try
         {
-            System.IO.File.Move(ImagePath, destinationFile);
+            System.IO.File.WriteAllBytes(ImagePath, bytes2);
+            if (System.IO.File.Exists(ImagePath))
+            {
+                System.IO.File.Move(ImagePath, destinationFile);
+            }
+        }
+        catch
+        {
+            // A failed save still frees the capture and shows the hidden objects again.
+            isProcessing = false;
+            SwitchOffObjects(true);
+            throw;
         }
 
         MakeToast("Capture image at " + destinationFile);

@@ -316,9 +316,8 @@ public class MeshDeformer : MonoBehaviour
                         {
                             vertexVelocities[i].x -= tempVec3.x * repulsionFactor * 21f;
                             vertexVelocities[i].y -= tempVec3.y * repulsionFactor * 21f;
-                            // tempVec3.z is never assigned in this loop and keeps any value from
-                            // an earlier write.
-                            if (tempVec3.z > 0)
+                            // The z push points away from the neighbor's side.
+                            if (displacedVertices[vertexNeighbors[i].neighborsIndexes[j]].z > displacedVertices[i].z)
                                 vertexVelocities[i].z -= repulsionFactor;
                             else
                                 vertexVelocities[i].z += repulsionFactor;
@@ -663,7 +662,7 @@ public class MeshDeformer : MonoBehaviour
 
         adds = _settings.additionalSettings;
 
-        if (adds != null)
+        if (adds != null && adds.IsPiano)
         {
             if (adds.IsPiano)
             {

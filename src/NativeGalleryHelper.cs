@@ -21,8 +21,11 @@ public class NativeGalleryHelper : MonoBehaviour {
 		Texture2D importTexuter = new Texture2D (1, 1);
 
 		WWW www = new WWW (_path);
+		// The file loads asynchronously; the texture is filled only once it has arrived.
+		while (!www.isDone) { }
 
 		www.LoadImageIntoTexture (importTexuter);
+		www.Dispose ();
 
 		BroSelect.Instance.LoadGame_Mode5(importTexuter, true);
 	}

@@ -129,14 +129,14 @@ public class Optim_Make : Optim_Par
     [ContextMenu("Set_Sprites")]
     public void Set_Sprites()
     {
-        // Only a warning; a longer fe_sprites throws once it indexes past info.
+        // Only a warning; copying stops at the shorter of fe_sprites and info.
         if (info.Count != fe_sprites.Length)
         {
             Debug.LogError("Careful : Array sizes do not match");
         }
 
 
-        for (int i = 0; i < fe_sprites.Length; i++)
+        for (int i = 0; i < fe_sprites.Length && i < info.Count; i++)
         {
             if (fe_sprites[i] != null)
             {

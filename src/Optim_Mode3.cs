@@ -125,7 +125,7 @@ public class Optim_Mode3 : Optim_Par
         }
 
 
-        for (int i = 0; i < fe_sprites.Length; i++)
+        for (int i = 0; i < fe_sprites.Length && i < info.Count; i++)
         {
             if (fe_sprites[i] != null)
             {
@@ -219,8 +219,8 @@ public class Optim_Mode3 : Optim_Par
         }
 
 
-        // Assigns by position; a longer colour array throws.
-        for (int i = 0; i < fe_colorsArray.Length; i++)
+        // Assigns by position, up to the shorter of the colour array and info.
+        for (int i = 0; i < fe_colorsArray.Length && i < info.Count; i++)
         {
             info[i].color = fe_colorsArray[i];
         }
@@ -229,8 +229,7 @@ public class Optim_Mode3 : Optim_Par
     [ContextMenu("Set_AllColorsUp")]
     public void Set_AllColorsUp()
     {
-        // Loops over fe_colorsArray's length, not info, so the two sizes must match.
-        for (int i = 0; i < fe_colorsArray.Length; i++)
+        for (int i = 0; i < info.Count; i++)
         {
             info[i].type = Mode3_SelectColor_Type.Up;
         }
@@ -239,7 +238,7 @@ public class Optim_Mode3 : Optim_Par
     [ContextMenu("Set_AllColorsDown")]
     public void Set_AllColorsDown()
     {
-        for (int i = 0; i < fe_colorsArray.Length; i++)
+        for (int i = 0; i < info.Count; i++)
         {
             info[i].type = Mode3_SelectColor_Type.Down;
         }
@@ -248,7 +247,7 @@ public class Optim_Mode3 : Optim_Par
     [ContextMenu("Set_AllColorsAdditional")]
     public void Set_AllColorsAdditional()
     {
-        for (int i = 0; i < fe_colorsArray.Length; i++)
+        for (int i = 0; i < info.Count; i++)
         {
             info[i].type = Mode3_SelectColor_Type.Additional;
         }

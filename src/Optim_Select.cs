@@ -108,8 +108,8 @@ public class Optim_Select : Optim_Par
 			if (categoryName != "Crystal_Select")
 			{
 				// Saved row is comma-separated: field 2 is "True"/"False" for the lock and field 3
-				// is the lock type. A missing row yields fewer fields and fails on indexing.
-				string[] array = PlayerPrefs.GetString("items_" + categoryName + "_" + i).Split(new char[]
+				// is the lock type. A row the table lacks reads as the entry's own lock settings.
+				string[] array = PlayerPrefs.GetString("items_" + categoryName + "_" + i, ",," + info[i].IsEnableLockItem + "," + info[i].typeLock).Split(new char[]
 				                                                                                {
 					','
 				});
@@ -264,8 +264,8 @@ public class Optim_Select : Optim_Par
 	#region Editor
 			
 	/// <summary>
-	/// Editor helper; copies sprites by index and still runs when sizes differ, so a longer
-	/// fe_sprites overruns info.
+	/// Editor helper; copies sprites by index and still runs when sizes differ, stopping at the
+	/// shorter of fe_sprites and info.
 	/// </summary>
 	[ContextMenu("Set_Sprites")]
 	public void Set_Sprites()
@@ -275,7 +275,7 @@ public class Optim_Select : Optim_Par
 			Debug.LogError("Careful : Array sizes do not match");
 		}
 		
-		for (int i = 0; i < fe_sprites.Length; i++)
+		for (int i = 0; i < fe_sprites.Length && i < info.Count; i++)
 		{
 			if (fe_sprites[i] != null)
 			{
@@ -498,12 +498,11 @@ public class Optim_Select : Optim_Par
 	}
 
 	/// <summary>
-	/// Blocks the main thread until the request finishes; on failure the error text is returned as
-	/// if it were content.
+	/// Blocks the main thread until the request finishes; on failure no content is returned.
 	/// </summary>
 	string ReadFileFromStreamingAsset(string file_name)
 	{
-		WWW www = new WWW(file_name);
+		using WWW www = new WWW(file_name);
 		while (!www.isDone);
 
 		if (www.error == null)
@@ -512,7 +511,7 @@ public class Optim_Select : Optim_Par
 		}
 		else
 		{
-			return www.error;
+			return string.Empty;
 		}
 	}
 

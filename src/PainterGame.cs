@@ -125,21 +125,27 @@ public class PainterGame : MonoBehaviour {
 		texture.Apply ();
 		
 		byte[] pngShot = texture.EncodeToPNG();
+		Destroy (texture);
 		string file_name = productName + "_" + DateTime.Now.ToString ("yyyy-MM-dd-HHmmss") + ".png";
 		// The file is written to persistentDataPath first, then moved into Pictures/productName.
 		string outputPath = Path.Combine(Application.persistentDataPath, file_name);
-		File.WriteAllBytes (outputPath, pngShot);
-		
-		
 		string directoryPath = pathStart + "/" + productName;
-		
-		if (!Directory.Exists(directoryPath)){
-			Directory.CreateDirectory(directoryPath);
+		try {
+			File.WriteAllBytes (outputPath, pngShot);
+			
+			if (!Directory.Exists(directoryPath)){
+				Directory.CreateDirectory(directoryPath);
+			}
+			
+			string newFilePath = directoryPath + "/" + file_name;
+			
+			File.Move(outputPath, newFilePath);
+		} catch {
+			// A failed save still frees the capture and shows the hidden objects again.
+			isProcessing = false;
+			SwitchOffObjects (true);
+			throw;
 		}
-		
-		string newFilePath = directoryPath + "/" + file_name;
-		
-		File.Move(outputPath, newFilePath);
 		
 		MakeToast ("Capture image at " + directoryPath);
 		

@@ -118,6 +118,9 @@ public class PictureManager : MonoBehaviour {
         // Keys 0..6 come from FillResults, which runs in Start; a call before Start or with
         // another index throws.
         currentPictureSet = results[index];
+        // The new set starts at its first picture, so only next can be shown.
+        prevButton.SetActive(false);
+        nextButton.SetActive(currentPictureSet.Length > 1);
         SetCurrentSprite();
         
     }

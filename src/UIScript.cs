@@ -45,6 +45,8 @@ public class UIScript : MonoBehaviour {
 		Texture2D tempTexture = new Texture2D(Screen.width,Screen.height, TextureFormat.RGB24, true);
 		tempTexture.ReadPixels (new Rect (0, 0, Screen.width, Screen.height), 0, 0);
 		tempTexture.Apply ();
+		Destroy (tempTexture);
+		SwitchOffObjects (true);
 
 		print ("save the texture " + currentPhotoIndex);
 	}

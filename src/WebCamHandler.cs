@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 public class WebCamHandler : MonoBehaviour
 {
@@ -51,33 +52,34 @@ public class WebCamHandler : MonoBehaviour
 		SwitchOffIfWP8 ();
 	}
 	
-	void Start() 
+	IEnumerator Start() 
 	{
 		// The parent must have a child named Bro_LoadImageFromGallery, otherwise Find returns null
 		// and this line throws.
 		transform.parent.Find ("Bro_LoadImageFromGallery").gameObject.SetActive (false);
 
-		Application.RequestUserAuthorization (UserAuthorization.WebCam);
+		// Waits for the user's answer, which on a first launch comes after this frame.
+		yield return Application.RequestUserAuthorization (UserAuthorization.WebCam);
 
 		if (Application.HasUserAuthorization(UserAuthorization.WebCam)) //如果设备允许摄像头
 		{
+			devices = WebCamTexture.devices; //获取可用相机
+			
+			// deviceName is still null here, so the default camera opens. The 320x240 at 24
+			// fps size is only a request.
+			wct = new WebCamTexture (deviceName, requestWidth, requestHeight, 24); //获取相机材质
+			
+			texture.mainTexture = wct;
+
+			texture.material.mainTexture = wct;
+
+			// With disableOnStart the camera waits for StartWebCam.
 			if(!disableOnStart)
 			{
-				
-				devices = WebCamTexture.devices; //获取可用相机
-				
-				// deviceName is still null here, so the default camera opens. The 320x240 at 24
-				// fps size is only a request.
-				wct = new WebCamTexture (deviceName, requestWidth, requestHeight, 24); //获取相机材质
-				
-				texture.mainTexture = wct;
-
-				texture.material.mainTexture = wct;
-
 				wct.Play ();	
-				
-				resultString = "no problems";
 			}
+			
+			resultString = "no problems";
 		}
 		else
 		{

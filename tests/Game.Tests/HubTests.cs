@@ -381,9 +381,12 @@ public class HubTests
         PlayerPrefs.SetInt("Basic_Select_firststart", 1);
         PlayerPrefs.SetString("items_Basic_Select_0", "Basic_Select,0,True,Simple");
         for (int i = 1; i < 4; i++) PlayerPrefs.SetString("items_Basic_Select_" + i, "Basic_Select," + i + ",True,Shop");
-        HubScene h = HubScene.Build().Start();
+        HubScene h = HubScene.Build();
+        h.basic.info.Add(new OptimItemInfo_Select { IsEnableItem = true, IsEnableLockItem = true }); // no saved row
+        h.Start();
 
         var cells = h.basic.sceneObjects.Cast<OptimPref_Select>().ToArray();
+        Assert.True(cells[4].lockItem.gameObject.activeSelf);
         Assert.False(h.basic.info[3].IsEnableLockItem);
         Assert.False(cells[3].lockItem.gameObject.activeSelf);
         Assert.True(cells[0].lockItem.gameObject.activeSelf);
@@ -738,6 +741,10 @@ public class HubTests
         h.select.LoadGame(1, 0, 0, -1);
         Assert.False(piano.enabled);
         Assert.Equal(2f, h.slime.sqrMagn_FingerRadius);
+        h.select.LoadGame(1, 0, 1, -1);
+        preset.additionalSettings = HubScene.Add<AdditionalSettings>("Other", h.root.transform);
+        h.select.LoadGame(1, 0, 1, -1);
+        Assert.False(piano.enabled);
     }
 
     [Fact]

@@ -572,6 +572,9 @@ public class MakerTests
         Maker k = Build();
         k.photo.CaptureDonePicture();
         Host.Step();
+        k.photo.CaptureDonePicture();
+        Host.Step();
+        Assert.Equal(2, Directory.GetFiles("/mnt/sdcard/Pictures", "Slime_*.png").Length);
         AssertSavedPngAndToast(GameObject.Find("Toast(Clone)"), "/mnt/sdcard/Pictures");
 
         k.painter.CapturePicture();
@@ -586,6 +589,20 @@ public class MakerTests
         Host.Step();
         string[] again = Directory.GetFiles("/mnt/sdcard/Pictures/Slime", "Slime_*.png");
         foreach (string f in again) File.Delete(f);
+        Assert.Single(again);
+
+        // A save that fails (a file where the folder goes) lets the next capture run
+        Host.Run(1.1f);
+        k.painter.productName = "Blocked";
+        File.WriteAllText("/mnt/sdcard/Pictures/Blocked", "");
+        k.painter.CapturePicture();
+        Assert.ThrowsAny<IOException>(() => Host.Step());
+        File.Delete("/mnt/sdcard/Pictures/Blocked");
+        foreach (string f in Directory.GetFiles(Application.persistentDataPath, "*.png")) File.Delete(f);
+        k.painter.CapturePicture();
+        Host.Step();
+        again = Directory.GetFiles("/mnt/sdcard/Pictures/Blocked");
+        Directory.Delete("/mnt/sdcard/Pictures/Blocked", true);
         Assert.Single(again);
     }
 
@@ -659,5 +676,41 @@ public class MakerTests
         Assert.True(wct.isPlaying);
         camGo.SetActive(false);
         Assert.False(wct.isPlaying);
+
+        UITexture offView = Add<UITexture>("WebCamOff", root.transform);
+        offView.material = view.material;
+        offView.gameObject.AddComponent<WebCamHandler>().disableOnStart = true;
+        Host.Step();
+        Assert.False(((WebCamTexture)offView.mainTexture).isPlaying);
+        photo.StartCamera();
+        Assert.True(((WebCamTexture)offView.mainTexture).isPlaying);
+    }
+
+    [Fact]
+    public void Pictures_EachSetOpensAtItsFirstPicture()
+    {
+        Host.Reset();
+        Maker k = Build();
+        PictureManager p = k.pictures;
+        p.prevButton = Go("Prev", p.transform);
+        p.nextButton = Go("Next", p.transform);
+        p.results[0] = p.results[1] = new Texture2D[2];
+        k.painter.LoadLevel(new[] { 0 });
+        p.NextSlide();
+        Assert.False(p.nextButton.activeSelf);
+        k.painter.LoadLevel(new[] { 1 });
+        Assert.True(p.nextButton.activeSelf);
+        Assert.False(p.prevButton.activeSelf);
+    }
+
+    [Fact]
+    public void Photo_UIScriptShowsItsUIAgainAfterTheShot()
+    {
+        Host.Reset();
+        UIScript ui = SceneKit.Make<UIScript>("UIScript", u => u.swichableUIElements = new[] { new GameObject("Panel") });
+        ui.SaveNewPhotoByIndex();
+        Assert.False(ui.swichableUIElements[0].activeSelf);
+        Host.Step();
+        Assert.True(ui.swichableUIElements[0].activeSelf);
     }
 }
