@@ -63,23 +63,23 @@ public class WebCamHandler : MonoBehaviour
 
 		if (Application.HasUserAuthorization(UserAuthorization.WebCam)) //如果设备允许摄像头
 		{
-			devices = WebCamTexture.devices; //获取可用相机
-			
-			// deviceName is still null here, so the default camera opens. The 320x240 at 24
-			// fps size is only a request.
-			wct = new WebCamTexture (deviceName, requestWidth, requestHeight, 24); //获取相机材质
-			
-			texture.mainTexture = wct;
-
-			texture.material.mainTexture = wct;
-
-			// With disableOnStart the camera waits for StartWebCam.
-			if(!disableOnStart)
+			// With disableOnStart the camera is made but waits for StartWebCam.
 			{
-				wct.Play ();	
+				
+				devices = WebCamTexture.devices; //获取可用相机
+				
+				// deviceName is still null here, so the default camera opens. The 320x240 at 24
+				// fps size is only a request.
+				wct = new WebCamTexture (deviceName, requestWidth, requestHeight, 24); //获取相机材质
+				
+				texture.mainTexture = wct;
+
+				texture.material.mainTexture = wct;
+
+				if(!disableOnStart) wct.Play ();
+				
+				resultString = "no problems";
 			}
-			
-			resultString = "no problems";
 		}
 		else
 		{
