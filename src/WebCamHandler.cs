@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 public class WebCamHandler : MonoBehaviour
 {
@@ -51,17 +52,18 @@ public class WebCamHandler : MonoBehaviour
 		SwitchOffIfWP8 ();
 	}
 	
-	void Start() 
+	IEnumerator Start() 
 	{
 		// The parent must have a child named Bro_LoadImageFromGallery, otherwise Find returns null
 		// and this line throws.
 		transform.parent.Find ("Bro_LoadImageFromGallery").gameObject.SetActive (false);
 
-		Application.RequestUserAuthorization (UserAuthorization.WebCam);
+		// Waits for the user's answer, which on a first launch comes after this frame.
+		yield return Application.RequestUserAuthorization (UserAuthorization.WebCam);
 
 		if (Application.HasUserAuthorization(UserAuthorization.WebCam)) //如果设备允许摄像头
 		{
-			if(!disableOnStart)
+			// With disableOnStart the camera is made but waits for StartWebCam.
 			{
 				
 				devices = WebCamTexture.devices; //获取可用相机
@@ -74,7 +76,7 @@ public class WebCamHandler : MonoBehaviour
 
 				texture.material.mainTexture = wct;
 
-				wct.Play ();	
+				if(!disableOnStart) wct.Play ();
 				
 				resultString = "no problems";
 			}
