@@ -27,8 +27,7 @@ public class HG_CheckCollisionForSound : MonoBehaviour
 
     void OnCollisionEnter2D(Collision2D coll)
     {
-        // Substring throws for names under four characters.
-        if (coll.gameObject.name.Substring(0, 4) != "Drop")
+        if (!coll.gameObject.name.StartsWith("Drop"))
         {
             // Velocity is negative when falling, so -1 requires downward speed of at least 1.
             if (rb.velocity.y <= minVelocity)

@@ -231,7 +231,8 @@ public class HG_Controller : MonoBehaviour
         //если игра не проиграна и не выиграна то ничего не делать
         if (!isWin && !isStart) return;
 
-        isStart = false;
+        // A loss leaves isStart to Reset_Cor, which clears it and pauses before the reset.
+        if (isWin) isStart = false;
         HG_WaterController.Instance.isPour = false;
         HG_Draw.Instance.DrawSetEnable(false);
         glass.isCheck = false;

@@ -59,9 +59,9 @@ public class HG_Debug : MonoBehaviour
 
             for (int j = 0; j < srs.Length; j++)
             {
-                // Names under five characters are skipped, which also keeps the four-character
+                // Names under four characters are skipped, which keeps the four-character
                 // Substring below from throwing.
-                if (srs[j].name.Length < 5)
+                if (srs[j].name.Length < 4)
                     continue;
 
                 // Every remaining renderer is reset to white first; hints then get colorHint

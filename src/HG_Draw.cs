@@ -213,12 +213,16 @@ public class HG_Draw : MonoBehaviour {
 	//Check End Curve
 	bool CheckEndCurve () {
 		// If any segment touches an existing curve, the new boxes are moved into that curve's
-		// composite and it is rebuilt as one body.
+		// composite and it is rebuilt as one body, its old boxes counted with the new ones.
 		for (int i = 0; i < curPoints.Count - 1; i++) {
 			if (RayCast (curPoints [i], curPoints [i + 1])) {
 				if (raycastHit2D.collider.CompareTag ("HG_Curve")) {
 					for (int j = 0; j < boxColliders.Count; j++) {
 						boxColliders [j].transform.SetParent (raycastHit2D.transform);
+					}
+					boxColliders.Clear ();
+					foreach (Transform box in raycastHit2D.transform) {
+						boxColliders.Add (box);
 					}
 					Destroy (curColl);
 					curColl = raycastHit2D.collider.gameObject.GetComponent<CompositeCollider2D> ();

@@ -517,7 +517,7 @@ public class HelixGame : MonoBehaviour
 			if (IsNeedShowSecondChanceWindow()) OpenSecondChanceWindow();
 		}
 		
-		ShowFireworks();
+		if (isWin) ShowFireworks();
     }
 
 	void LevelUp()
@@ -849,7 +849,7 @@ public class HelixGame : MonoBehaviour
     #endregion
     public void ShowIntBanner()
     {
-        if (canShow) ADHelper.Instance.ShowInsert("");
+        if (canShow && IsNeedShowIntBanner()) ADHelper.Instance.ShowInsert("");
     }
 
 	#region Crystal

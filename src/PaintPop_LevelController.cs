@@ -139,8 +139,9 @@ public class PaintPop_LevelController : MonoBehaviour {
 		// fit on the wall, this loop never ends.
 		for(int i = 0; i < countParts; ) {
 			c = Random.Range(1, maxWidth);
-			// The upper bound is exclusive, so a run of length c always ends inside the array.
-			r = Random.Range(0, _wall.wallParts.Length - c);
+			// The upper bound is exclusive, so a run of length c always ends inside the array, at
+			// the last part at most.
+			r = Random.Range(0, _wall.wallParts.Length - c + 1);
 
 			isAddit = true;
 			for(int k = r; k < (r + c); k ++) {
@@ -246,8 +247,8 @@ public class PaintPop_LevelController : MonoBehaviour {
 	}
 
 	public void PauseRotation() {
-		// Only the walls of the first disk are captured by InitRotation, so only those are paused
-		// here.
+		// The walls of the disk the player is at are paused, and resumed by UnPauseRotation.
+		wallsRotation = emptydisks[pp_controller.curDiskIndex].GetAllWallsRotation();
 		for (int i = 0; i < wallsRotation.Length; i++) {
 			wallsRotation[i].isRotate = false;
 		}

@@ -208,7 +208,7 @@ public class PaintPop_Player : MonoBehaviour {
 				slimeSMR.SetBlendShapeWeight (2, curVal);
 
 				yield return null;
-			} while (curVal <= 30f);
+			} while (curVal <= blendShape2_max);
 
 			do {
 				curVal -= Time.deltaTime * 200f;

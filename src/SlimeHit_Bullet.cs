@@ -38,6 +38,9 @@ public class SlimeHit_Bullet : MonoBehaviour {
         // Only the first part touched counts; later contacts of the same slime are ignored.
         if (isWasHit)
             return;
+        // A static collider such as a wall or the floor has no body, and so is no part.
+        if (coll.collider.attachedRigidbody == null)
+            return;
 
         SlimeHit_Part p = coll.collider.attachedRigidbody.GetComponent < SlimeHit_Part>();
         if (p !=null)

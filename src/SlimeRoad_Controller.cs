@@ -656,8 +656,8 @@ public class SlimeRoad_Controller : MonoBehaviour
     public void ShowIntBanner()
     {
         // canShow is false while a shop or the second-chance prompt is open. It turns true again
-        // only when a shop closes or prefs are cleared.
-        if(canShow)
+        // only when a shop closes or prefs are cleared. The level's ad schedule is kept too.
+        if(canShow && IsNeedShowIntBanner())
         ADHelper.Instance.ShowInsert("");
     }
 

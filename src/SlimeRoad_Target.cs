@@ -50,6 +50,9 @@ public class SlimeRoad_Target : MonoBehaviour
 
     void OnTriggerEnter(Collider coll)
     {
+        // Only the first hit counts; a disabled script still gets trigger callbacks.
+        if (!enabled)
+            return;
         tweenPos.enabled = false;
 
         blot.gameObject.SetActive(true);
@@ -64,8 +67,7 @@ public class SlimeRoad_Target : MonoBehaviour
         float distance = Mathf.Abs(coll.transform.position.x - centerPoint.position.x);
         int tempIntForReward = CalculateResult(distance * 1000);
         SlimeRoad_Controller.Instance.GameOver_Target(rewardInfos[tempIntForReward].textScore, rewardInfos[tempIntForReward].money, rewardInfos[tempIntForReward].color);
-        // Disabling the script does not stop trigger callbacks, and the tween stays off after the
-        // first hit.
+        // Disabling the script marks the hit as taken, and the tween stays off after it.
         this.enabled = false;
     }
 

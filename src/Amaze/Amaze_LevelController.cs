@@ -78,7 +78,7 @@ namespace Amaze {
             borderSpriteUI.sprite2D = borderSprites[_level % borderSprites.Length];
 
             if (level != null) {
-                Destroy(level);
+                Destroy(level.gameObject);
             }
 
             // Past minLevelRandom the level is drawn from minLevelRandom up to maxlevelRandom - 1,
@@ -204,7 +204,10 @@ namespace Amaze {
         }
 
         private void GenerateGameSprite() {
-            // squareSize pixels per cell, and point filtering keeps cell edges sharp.
+            // squareSize pixels per cell, and point filtering keeps cell edges sharp. The last
+            // level's texture is released first.
+            if (gameSprite != null)
+                Destroy(gameSprite);
             gameSprite = new Texture2D(level.sizeX * squareSize, level.sizeY * squareSize);
             gameSprite.filterMode = FilterMode.Point;
             gameSprite.wrapMode = TextureWrapMode.Clamp;

@@ -207,7 +207,8 @@ namespace Amaze {
         }
         public void ShowIntBanner()
         {
-            ADHelper.Instance.ShowInsert("");
+            if (IsNeedShowIntBanner())
+                ADHelper.Instance.ShowInsert("");
         }
     }
 }

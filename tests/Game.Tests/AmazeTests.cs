@@ -313,6 +313,8 @@ public class AmazeTests
         Assert.True(a.mc.fireworksParticles[0].isPlaying);
 
         a.mc.BtnPlayAfterWin();
+        Host.Step();
+        Assert.Null(a.mc.levelController.transform.Find("Amaze_Level_1(Clone)"));
         Assert.Equal(150, PlayerPrefs.GetInt("shopcurrency"));
         Assert.Equal(1, PlayerPrefs.GetInt("CustomCurrencyValue"));
         Assert.False(a.mc.gameOverWindowWin.activeSelf);

@@ -406,7 +406,7 @@ public class HGTests
 
         h.c.BtnReset();
         Assert.False(h.water.isPour);
-        Host.Step();
+        Host.Run(1.7f);
         Assert.True(line == null);
         Assert.Empty(h.draw.curves);
         Assert.Equal("100%", h.draw.percentLabel.text);
@@ -423,15 +423,14 @@ public class HGTests
         Host.Run(7.5f, 0.1f);
         Assert.True(h.c.timer.activeSelf);
         Assert.Equal("2", h.c.timerUI.text);
-        Host.Run(2.5f, 0.1f);
+        Host.Run(4.1f, 0.1f);
         Assert.Empty(h.draw.curves);
         Assert.Equal("100%", h.draw.percentLabel.text);
         Assert.False(h.c.timer.activeSelf);
 
         Stroke(new Vector2(-1f, -3f), new Vector2(0f, -3f));
         h.c.glass.transform.position = new Vector3(11, 0, 0); // knocked out by the falling cube
-        Host.Step();
-        Host.Step();
+        Host.Run(1.7f);
         Assert.Equal(new Vector3(0, -1, 0), h.c.glass.transform.position);
         Assert.Empty(h.draw.curves);
     }

@@ -151,7 +151,7 @@ public class PaintPopTests
 
     static Material Skin(Color c) => new Material(Shader.Find("Slime")) { color = c };
 
-    static readonly float[] TopAndBottom = { 0f, 180f };     // level 1 builds the top part only
+    static readonly float[] Top = { 0f };     // one wall part, at the top
     static readonly float[] UpperArc = { -60f, -43f, -26f, -9f, 9f, 26f, 43f, 60f };
 
     static Scene Level(int level, float[] wallAngles, int parts = 3, int shotsForRainbow = 10)
@@ -285,6 +285,11 @@ public class PaintPopTests
         Assert.False(first.walls[0].wallParent.gameObject.activeSelf);
         Assert.Equal(3f, s.player.transform.position.z, 2);
         Assert.Equal(PaintPop_Controller_State.S1_Game, s.controller.state);
+        s.levels.PauseRotation();   // the second disk's walls stop too
+        float z = second.walls[0].wallParent.localEulerAngles.z;
+        Host.Run(0.5f);
+        Assert.Equal(z, second.walls[0].wallParent.localEulerAngles.z);
+        s.levels.UnPauseRotation();
 
         for (int i = 0; i < 3; i++) Shoot(s);
         Assert.Equal(PaintPop_Controller_State.S2_Win, s.controller.state);
@@ -295,7 +300,7 @@ public class PaintPopTests
     public void Shoot_IntoAWallLosesAndATapOnTheLoseWindowRestartsTheLevel()
     {
         Host.Reset();
-        Scene s = Level(1, TopAndBottom);
+        Scene s = Level(1, Top);
         Shoot(s);
         Host.Run(2.8f);   // the wall's part turns down into the line of fire
         Shoot(s);
@@ -323,7 +328,7 @@ public class PaintPopTests
         Host.Reset();
         SceneKit.Make<ADMonoBehaviour>("Ads");
         SceneKit.Coins();
-        Scene s = Level(1, TopAndBottom, shotsForRainbow: 2);
+        Scene s = Level(1, Top, shotsForRainbow: 2);
         Shoot(s);
         Host.Run(2.8f);
         Shoot(s);
@@ -353,7 +358,7 @@ public class PaintPopTests
     public void Rainbow_CleanShotsInARowStartAnAttackWhoseShotsPassTheWalls()
     {
         Host.Reset();
-        Scene s = Level(1, TopAndBottom, parts: 5, shotsForRainbow: 2);
+        Scene s = Level(1, Top, parts: 5, shotsForRainbow: 2);
         Shoot(s);
         Assert.Equal(PaintPop_Controller_Mode.Circle, s.controller.mode);
         Shoot(s);
@@ -421,7 +426,7 @@ public class PaintPopTests
         Host.Reset();
         PlayerPrefs.SetInt("PaintPop_Shop_Ball_CurrentItemNum", 1);
         PaintPop_Shop shop = Shop(null); // its Start comes before the controller's
-        Scene s = Build(TopAndBottom);
+        Scene s = Build(Top);
         Host.Step();
         Assert.Same(s.player.slimeMaterials[1], s.player.slimeSMR.sharedMaterial);
         Assert.False(shop.shopContainer.activeSelf);
@@ -446,7 +451,7 @@ public class PaintPopTests
     {
         Host.Reset();
         PlayerPrefs.SetInt("PaintPop_CurrentLevel", 1);
-        Scene s = Build(TopAndBottom, parts: 5, shotsForRainbow: 2);
+        Scene s = Build(Top, parts: 5, shotsForRainbow: 2);
         PaintPop_Shop shop = Shop(s);
         Host.Step();
         Shoot(s);
@@ -464,7 +469,7 @@ public class PaintPopTests
     {
         Host.Reset();
         SceneKit.Make<ADMonoBehaviour>("Ads");
-        Scene s = Build(TopAndBottom);
+        Scene s = Build(Top);
         PaintPop_Shop shop = Shop(s);
         Host.Step();
 

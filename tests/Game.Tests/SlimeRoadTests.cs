@@ -530,6 +530,7 @@ public class SlimeRoadTests
         SlimeRoad_Target target = LandInTarget(g, 0.2f);
         int coins = PlayerPrefs.GetInt("shopcurrency");
         target.gameObject.SendMessage("OnTriggerEnter", g.ballCollider);
+        target.gameObject.SendMessage("OnTriggerEnter", g.ballCollider);   // a bounce counts once
 
         SlimeRoad_Reward reward = LastReward(g);
         Assert.Equal("真棒", reward.rewardLabel_streak.text);
